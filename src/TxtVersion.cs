@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TxtVersion : MonoBehaviour {
+    public AIQSGEng_Room main;
+    public Text txt;
+    [Tooltip("显示版本数据的格式，0：实例名。1：实例版本。2：AIQSGEng版本。3：全局存档版本。4：存档版本。5：实例存档版本")]
+    public string[] str_versionFormat;
+
+    /// <summary>
+    /// The format string is chosen by locale, and placeholders 2 to 4 are fixed at 1. A literal \n
+    /// in the format becomes a line break.
+    /// </summary>
+    void Start() {
+        txt.text = string.Format(
+            str_versionFormat[(int)main.main.main.MenuMgr.globalSaveData.localeId],
+            /*0*/Application.productName,
+            /*1*/Application.version,
+            /*2*/1,
+            /*3*/1,
+            /*4*/1,
+            /*5*/main.main.main.SaveMgr.instanceVersion
+        ).Replace(@"\n", "\n");
+    }
+}
