@@ -273,9 +273,10 @@ public class AIMRGEng : MonoBehaviour
 
         txt_finalScore.text = score.ToString("000000000").Insert(3, "'").Insert(7, "'");
 
-        // This only shows the record marker. highScore itself is not changed here.
+        // A new record goes to the launcher, which hands it to the next run.
         if (score > highScore)
         {
+            main.RecordHighScore(score);
             handle_highScore.SetActive(true);
         }
 

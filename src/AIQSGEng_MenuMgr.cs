@@ -540,12 +540,10 @@ public class AIQSGEng_MenuMgr : MonoBehaviour
 
 		main.AVGMgr.AVGUnload();
 
-		// Always takes child 0, since Destroy is deferred and index 0 stays the same object this
-		// frame. Each pass still queues the first child, so only one distinct quiz object is
-		// removed per call.
+		// Destroy is deferred, so every child is still in place and each is queued by its index.
 		for(var i = 0; i < main.QuizMgr.transform.childCount; i++)
 		{
-			Destroy(main.QuizMgr.transform.GetChild(0).gameObject);
+			Destroy(main.QuizMgr.transform.GetChild(i).gameObject);
 		}
 	}
 
@@ -669,16 +667,18 @@ public class AIQSGEng_MenuMgr : MonoBehaviour
 				}
 				// Values are copied into a freshly sized object, so a change in globalFlagCount
 				// does not resize the stored array. A file with more flags than globalFlagCount
-				// throws and falls to the catch defaults. Note that this also runs after an
-				// instance mismatch, so the foreign file's settings are still copied.
-				globalSaveData = new GlobalSaveData(main.instanceName, globalFlagCount);
-				globalSaveData.localeId = readData.localeId;
-				globalSaveData.bgmVol = readData.bgmVol;
-				globalSaveData.seVol = readData.seVol;
-				globalSaveData.vocalVol = readData.vocalVol;
-				for (var i = 0; i < readData.globalFlags.Length; i++)
+				// throws and falls to the catch defaults.
+				else
 				{
-					globalSaveData.globalFlags[i] = readData.globalFlags[i];
+					globalSaveData = new GlobalSaveData(main.instanceName, globalFlagCount);
+					globalSaveData.localeId = readData.localeId;
+					globalSaveData.bgmVol = readData.bgmVol;
+					globalSaveData.seVol = readData.seVol;
+					globalSaveData.vocalVol = readData.vocalVol;
+					for (var i = 0; i < readData.globalFlags.Length; i++)
+					{
+						globalSaveData.globalFlags[i] = readData.globalFlags[i];
+					}
 				}
 			}
 			catch

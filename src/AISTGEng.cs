@@ -127,11 +127,9 @@ public class AISTGEng : MonoBehaviour
     public void BombAdd(int value)
     {
         bomb += value;
-        // The slider is set before clamping, so it shows the unclamped value until the next
-        // update.
-        UIMgr.slider_bomb.value = bomb;
         if (bomb > maxBomb)
             bomb = maxBomb;
+        UIMgr.slider_bomb.value = bomb;
         if (bomb < maxBomb)
             UIMgr.handle_point_max.SetActive(false);
         else
@@ -145,14 +143,16 @@ public class AISTGEng : MonoBehaviour
 
     public void Bomb()
     {
-        if (!is_bomb) {
-
+        if (!is_bomb && bomb > 0) {
+            is_bomb = true;
+            BombAdd(-1);
+            bulletCleaner.TriggerClear();
         }
     }
 
     public void BossDefeat()
     {
-        UIMgr.txt_finalScore.text = score.ToString("000'000'000");
+        UIMgr.txt_finalScore.text = score.ToString("000000000").Insert(3, "'").Insert(7, "'");
         if (score > highScore) {
             main.RecordHighscore(score);
             UIMgr.handle_finish_high.SetActive(true);
@@ -199,6 +199,8 @@ public class AISTGEng : MonoBehaviour
             prevShootChange = false;
         }
         UIMgr.handle_shootChange_img.SetActive(!is_shoot);
+        if (is_bomb && !bulletCleaner.bulletClear)
+            is_bomb = false;
 
         //玩家位置与动画
         if (handle_player != null) {
@@ -207,8 +209,8 @@ public class AISTGEng : MonoBehaviour
             Vector2 input = new Vector2(Mathf.Clamp(inputVector.x + Input.GetAxis("Horizontal"), -1, 1),
                                         Mathf.Clamp(inputVector.y + Input.GetAxis("Vertical"), -1, 1));
             // Keeps the player within ±moveArea around the local origin of space.
-            handle_player.transform.localPosition = new Vector3(Mathf.Clamp(handle_player.transform.localPosition.x + input.x * playerSpeed * Time.deltaTime, -moveArea.x, moveArea.x),
-                                                                Mathf.Clamp(handle_player.transform.localPosition.y + input.y * playerSpeed * Time.deltaTime, -moveArea.y, moveArea.y));
+            handle_player.transform.localPosition = new Vector3(Mathf.Clamp(handle_player.transform.localPosition.x + input.x * (is_slow ? playerSlowSpeed : playerSpeed) * Time.deltaTime, -moveArea.x, moveArea.x),
+                                                                Mathf.Clamp(handle_player.transform.localPosition.y + input.y * (is_slow ? playerSlowSpeed : playerSpeed) * Time.deltaTime, -moveArea.y, moveArea.y));
             player.ani.SetBool("left", input.x < 0);
             player.ani.SetBool("right", input.x > 0);
             //射击

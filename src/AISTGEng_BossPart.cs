@@ -22,7 +22,7 @@ public class AISTGEng_BossPart : MonoBehaviour
     private GameObject handle_partNameTip;
     private int cHp;
     private float cTime;
-    private int cBonus;
+    private float cBonus;
 
     public void Set(AISTGEng_Boss main)
     {
@@ -74,9 +74,9 @@ public class AISTGEng_BossPart : MonoBehaviour
         main.transform.position = bossPos.position;
         main.transform.localEulerAngles = new Vector3(0, 0, bossRot);
         cTime -= Time.deltaTime;
-        // Floored per frame, so at high frame rates a small bonusDecSpeed can drain nothing: 50 ×
-        // 0.016 floors to 0.
-        cBonus -= Mathf.FloorToInt(bonusDecSpeed * Time.deltaTime);
+        // Kept as a float so that it drains bonusDecSpeed a second at any frame rate; it is shown
+        // and paid whole.
+        cBonus -= bonusDecSpeed * Time.deltaTime;
         if (cBonus < 0)
             cBonus = 0;
         // Timeout still pays the drained bonus, which may be 0.
@@ -85,7 +85,7 @@ public class AISTGEng_BossPart : MonoBehaviour
             return;
         }
         // Same separator insertion as the score, shifted by one for the leading "+".
-        main.main.UIMgr.txt_bonus.text = cBonus.ToString("+000000000").Insert(4, "'").Insert(8, "'");
+        main.main.UIMgr.txt_bonus.text = ((int)cBonus).ToString("+000000000").Insert(4, "'").Insert(8, "'");
         main.main.UIMgr.txt_time.text = cTime.ToString("000.00");
     }
 

@@ -15,6 +15,7 @@ public class AISTGEng_BulletCleaner : MonoBehaviour
     {
         bulletClear = true;
         is_triggerClear = true;
+        time = 0;
     }
 
     private void Awake()
@@ -27,8 +28,7 @@ public class AISTGEng_BulletCleaner : MonoBehaviour
     {
         if (is_triggerClear) {
             time += Time.deltaTime;
-            // The clear lasts triggerClearTime seconds from the last TriggerClear; a repeated call
-            // does not reset the timer.
+            // The clear lasts triggerClearTime seconds from the last TriggerClear.
             if (time >= triggerClearTime) {
                 time = 0;
                 is_triggerClear = false;

@@ -16,12 +16,9 @@ public class News_Diary_CheckApply : MonoBehaviour
         int d = Mathf.FloorToInt((float)AIQSGEng.globalRoom.main.main.SaveMgr.saveData.time.TotalMinutes / timeDelay) - AIQSGEng.globalRoom.main.main.SaveMgr.saveData.flags[flagId];
 
         txt.text = d.ToString();
-        // The handles are only switched on, so the one shown first stays active if a later call
-        // gives the other result.
-        if( d > 0)
-            handle_apply.SetActive(true);
-        else
-            handle_refuse.SetActive(true);
+        // Both handles follow the result, so a later call can switch from one to the other.
+        handle_apply.SetActive(d > 0);
+        handle_refuse.SetActive(d <= 0);
     }
 
     void Start()

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Launcher for the AIMRGEng minigame; it always starts it with a high score of 0.
+/// Launcher for the AIMRGEng minigame; it starts it with the best score recorded so far.
 /// </summary>
 public class Quiz_CallAIMRGEng : MonoBehaviour
 {
@@ -9,18 +9,20 @@ public class Quiz_CallAIMRGEng : MonoBehaviour
 
     GameObject handle_instance;
 
+    uint highScore;
+
     public void Play()
     {
         handle_instance = Instantiate(prefab_AIMRGEng);
         handle_instance.GetComponent<AIMRGEng>().main = this;
-        handle_instance.GetComponent<AIMRGEng>().highScore = 0;
+        handle_instance.GetComponent<AIMRGEng>().highScore = highScore;
     }
 
     /// <summary>
-    /// Intentionally left empty; scores from this minigame are not stored.
+    /// Keeps the new record for the next Play; the caller decides that it is one.
     /// </summary>
     public void RecordHighScore(uint score)
     {
-
+        highScore = score;
     }
 }
