@@ -115,9 +115,20 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj);
+        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, new NumberList());
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite);
+
+        // Unity writes a byte array as a list of numbers, not as base64; Newtonsoft reads both.
+        class NumberList : JsonConverter<byte[]>
+        {
+            public override bool CanRead => false;
+
+            public override void WriteJson(JsonWriter writer, byte[] value, JsonSerializer serializer) => serializer.Serialize(writer, Array.ConvertAll(value, b => (int)b));
+
+            public override byte[] ReadJson(JsonReader reader, Type objectType, byte[] existingValue, bool hasExistingValue, JsonSerializer serializer) =>
+                throw new NotSupportedException();
+        }
     }
 
     public static class Random
