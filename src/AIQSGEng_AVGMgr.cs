@@ -184,7 +184,7 @@ public class AIQSGEng_AVGMgr : MonoBehaviour
     }
     public void Se(System.Object args)
     {
-        AIQSGEng_Event.ArgsEx_Res_Snd cArgs = (AIQSGEng_Event.ArgsEx_Res_Snd)args;
+        AIQSGEng_AVGPart.ArgsEx_Res_Snd cArgs = (AIQSGEng_AVGPart.ArgsEx_Res_Snd)args;
         Instantiate(main.prefab_se, main.snds).GetComponent<Se>().Set(main, false, cArgs.res);
     }
     public void FullBlack(System.Object args)

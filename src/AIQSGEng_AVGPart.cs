@@ -40,9 +40,6 @@ public class AIQSGEng_AVGPart : MonoBehaviour {
         // Returns true when the scene pauses on a text line or has reached its end.
         bool a = false;
         if (commandCount < commandAndArgs.Count) {
-            // The handler is looked up by the Command enum value, so AVGPartCommands must follow
-            // the enum order.
-            main.AVGPartCommands[(int)commandAndArgs[commandCount].command](commandAndArgs[commandCount].args);
             // Each Text command takes the next line and vocal clip in order, so str_res and
             // res_vocal must line up with the Text commands.
             if (commandAndArgs[commandCount].command == Command.Text) {
@@ -51,6 +48,9 @@ public class AIQSGEng_AVGPart : MonoBehaviour {
                 resCount++;
                 a = true;
             }
+            // The handler is looked up by the Command enum value, so AVGPartCommands must follow
+            // the enum order.
+            main.AVGPartCommands[(int)commandAndArgs[commandCount].command](commandAndArgs[commandCount].args);
         } else {
             // Past the last command. commandCount still increments below, so from here on it
             // exceeds Count.
