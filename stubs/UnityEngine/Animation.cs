@@ -49,6 +49,9 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => parameters[name] = value;
 
+        // Host side: the value the animation would read.
+        public float GetFloat(string name) => parameters.TryGetValue(name, out object value) ? (float)value : 0;
+
         public void SetTrigger(string name)
         {
             parameters[name] = true;
