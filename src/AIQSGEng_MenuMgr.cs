@@ -225,7 +225,7 @@ public class AIQSGEng_MenuMgr : MonoBehaviour
 		// 更新道具信息
 		if (cItemSelect != -1)
 		{
-			txt_cItemName.text = itemInfos[cItemSelect].name[globalSaveData.localeId];
+			txt_cItemName.text = itemInfos[main.SaveMgr.saveData.items[cItemSelect]].name[globalSaveData.localeId];
 		}
 		for (var i = 0; i < handle_items.Count; i++)
 		{
@@ -501,6 +501,7 @@ public class AIQSGEng_MenuMgr : MonoBehaviour
 
 	public void UnloadAll()
 	{
+		cItemSelect = -1;
 		img_cItem.sprite = res_itemEmpty;
 		txt_cItemName.text = string.Empty;
 		img_imageInfo.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);

@@ -521,6 +521,10 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
 
                 Destroy(main.MenuMgr.handle_missions[i].gameObject);
                 main.MenuMgr.handle_missions.RemoveAt(i);
+                for (int j = i; j < saveData.missions.Count; j++)
+                {
+                    main.MenuMgr.handle_missions[j].Set(main.MenuMgr, j, saveData.missions[j]);
+                }
 
                 main.MenuMgr.txt_missionInfo.text = string.Empty;
 

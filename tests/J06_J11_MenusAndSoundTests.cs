@@ -123,14 +123,15 @@ public class J06_J11_MenusAndSoundTests : EngineTest
         menu.handle_missions[0].Click();
         Assert.Equal("找到钟楼的钥匙。\n它可能在旧书店里。", menu.txt_missionInfo.text);
 
-        Run(Cmd(C.MissionEnd, 0));
+        Run(Cmd(C.MissionStart, 1), Cmd(C.MissionEnd, 0));
         dlg = Last<Dlg_User_Mission>(menu.transform);
         Assert.True(dlg.handle_missionEnd.activeSelf);
         Assert.False(dlg.handle_missionStart.activeSelf);
         Assert.Equal("", menu.txt_missionInfo.text);
         Step(0.05f);
-        Assert.Equal(0, menu.missions.childCount);
-        Assert.Empty(menu.handle_missions);
+        Assert.Equal(1, menu.missions.childCount);
+        menu.handle_missions[0].Click();
+        Assert.Equal("把信交给邮差。", menu.txt_missionInfo.text);
     }
 
     [Fact]
@@ -239,11 +240,11 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     [Fact]
     public void J06_J09_Rules_LocaleSetRedrawsRowsAndTextsInEnglish()
     {
-        Run(Cmd(C.ItemAdd, 0), Cmd(C.DocumentAdd, 0), Cmd(C.MissionStart, 0));
+        Run(Cmd(C.ItemAdd, 2), Cmd(C.ItemAdd, 0), Cmd(C.DocumentAdd, 0), Cmd(C.MissionStart, 0));
         menu.handle_items[0].Click();
         menu.LocaleSet(1);
-        Assert.Equal("Clock tower key", menu.handle_items[0].txt.text);
-        Assert.Equal("Clock tower key", menu.txt_cItemName.text);
+        Assert.Equal("Clock tower key", menu.handle_items[1].txt.text);
+        Assert.Equal("Envelope", menu.txt_cItemName.text);
         Assert.Equal("Old newspa", menu.handle_documents[0].txt.text);
         Assert.Equal("Find the k", menu.handle_missions[0].txt.text);
         menu.handle_missions[0].Click();

@@ -148,6 +148,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
         engine.QuizMgr.QuizLoad(new AIQSGEng_Event.ArgsEx_GameObject { gameObject = new GameObject("quiz") });
         AIQSGEng_MenuMgr m = engine.MenuMgr;
         Assert.Equal((1, 7), (m.items.childCount + m.missions.childCount - 1, (int)engine.SaveMgr.saveData.flags[3]));
+        m.handle_items[0].Click();
         m.RoomInitClick();
         Dlg_User_YesNo dlg = Last<Dlg_User_YesNo>(m.transform);
         Assert.Equal("回到标题画面吗？", dlg.txt.text);
@@ -159,6 +160,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
         Assert.False(avg.handle_btn.activeSelf);
         Assert.Equal(new byte[32], engine.SaveMgr.saveData.flags);
         Assert.Empty(engine.SaveMgr.saveData.items);
+        Assert.False(m.ItemHave(0));
         Transform r = engine.RoomMgr.transform;
         Assert.Equal((0, 1, "title(Clone)"), (engine.RoomMgr.roomId, r.childCount, r.GetChild(0).gameObject.name));
     }
