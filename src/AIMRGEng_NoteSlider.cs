@@ -181,8 +181,9 @@ public class AIMRGEng_NoteSlider : MonoBehaviour
             }
         }
 
-        // The key counts as down only at a full axis value of 1.
-        if (Input.GetAxis(downKey) == 1) { is_keyDown = true; }
+        // The key counts as down only at a full axis value of 1; the frame it goes down judges
+        // as a tap does.
+        if (Input.GetAxis(downKey) == 1) { if (!is_keyDown) { PointerDown(); } is_keyDown = true; }
         else { is_keyDown = false; }
 
         if (is_pointerDown || is_keyDown)

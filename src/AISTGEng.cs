@@ -80,7 +80,6 @@ public class AISTGEng : MonoBehaviour
             Time.timeScale = 0;
             UIMgr.handle_btn_finish.SetActive(true);
             handle_boss.GetComponent<AISTGEng_Boss>().triggerEvent_fail.Run();
-            main.Finish();
             return;
         }
         --life;

@@ -37,6 +37,7 @@ public class AISTGEng_Boss : MonoBehaviour
     public void Defeat(uint bonus)
     {
         main.ScoreAdd(bonus);
+        cBossPart = null;
         is_partLoad = true;
     }
 

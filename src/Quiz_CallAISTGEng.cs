@@ -53,7 +53,7 @@ public class Quiz_CallAISTGEng : MonoBehaviour
 
     /// <summary>
     /// Stores the score as 4 bytes from highscoreGlobalFlagId onward in globalFlags, the same
-    /// layout that Start reads back.
+    /// layout that Start reads back, keeps it for the next Play and writes the global save.
     /// </summary>
     public void RecordHighscore(uint score)
     {
@@ -61,6 +61,9 @@ public class Quiz_CallAISTGEng : MonoBehaviour
         // Writes the score without comparing it to the stored one, so the caller decides whether
         // it is a new record.
         System.Array.Copy(bytes, 0, AIQSGEng.globalRoom.main.main.MenuMgr.globalSaveData.globalFlags, highscoreGlobalFlagId, 4);
+        highscore = score;
+        txt_highscore.text = highscore.ToString("000000000").Insert(3, "'").Insert(7, "'");
+        AIQSGEng.globalRoom.main.main.MenuMgr.GlobalSave();
         
         success_triggerEvent.Run();
     }

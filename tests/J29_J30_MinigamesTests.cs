@@ -137,6 +137,7 @@ public class J29_J30_MinigamesTests : EngineTest
         Touch(s.handle_boss, "bullet_player");
         Assert.Equal(0.5f, s.handle_boss.GetComponent<AISTGEng_Boss>().imgMask_hp.alphaCutoff);
         Touch(s.handle_boss, "bullet_player");
+        Touch(s.handle_boss, "bullet_player"); // same step: the phase is already over
         Step(0.05f);
         int points = 0;
         for (int i = 0; i < engine.space.childCount; i++) { points += engine.space.GetChild(i).GetComponent<AISTGEng_Item>() != null ? 1 : 0; }
@@ -146,6 +147,7 @@ public class J29_J30_MinigamesTests : EngineTest
         Assert.True(u.handle_finish_high.activeSelf && u.handle_btn_finish.activeSelf);
         Assert.Equal(System.BitConverter.GetBytes(1234u), engine.MenuMgr.globalSaveData.globalFlags[4..8]);
         Assert.Equal(1, Flags[5]);
+        Assert.Equal("000'001'234", q.txt_highscore.text);
         s.Finish();
         Step(0.05f);
         Assert.Equal(1, engine.RoomMgr.roomId);
@@ -153,6 +155,8 @@ public class J29_J30_MinigamesTests : EngineTest
         Assert.Equal(0, engine.space.childCount);
         Assert.Equal(1, q.canvasGroup_AIOS.alpha);
         Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        Start();
+        Assert.Equal(System.BitConverter.GetBytes(1234u), engine.MenuMgr.globalSaveData.globalFlags[4..8]);
     }
 
     [Fact]
@@ -231,7 +235,10 @@ public class J29_J30_MinigamesTests : EngineTest
         Assert.Equal(0, Time.timeScale);
         Assert.True(u.handle_btn_finish.activeSelf);
         Assert.Equal(1, Flags[7]);
-        Assert.Equal(0, engine.RoomMgr.roomId);
+        Assert.Equal(-1, engine.RoomMgr.roomId);
+        s.Finish();
+        Step(1.1f);
+        Assert.Equal((0, 1), (engine.RoomMgr.roomId, engine.RoomMgr.transform.childCount));
     }
 
     [Fact]
@@ -388,8 +395,7 @@ public class J29_J30_MinigamesTests : EngineTest
         AIMRGEng_NoteSlider lane = Lane(m, 0);
         lane.AddLongNote(300); // judge: 3 perfect, 2 good, 1 bad, 0 miss
         Step(1);
-        Input.SetAxis("k0", 1);
-        lane.PointerDown();
+        Input.SetAxis("k0", 1); // the key's press judges the head as a tap does
         Step(hold);
         Assert.Equal(1, lane.notes.childCount);
         Input.SetAxis("k0", 0);
