@@ -70,6 +70,13 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
         Assert.Equal("title(Clone)", rooms.GetChild(0).gameObject.name);
         Assert.Equal(1, rooms.childCount);
         Assert.Equal("00:00:00", engine.SaveMgr.txt_time.text);
+
+        // Leaving the new room before its enter ends still ends it: one room stays.
+        Run((C.RoomChange, new Ev.Args_RoomChange { id = 1, method = Ev.Method.Fade }));
+        Step(0.3f);
+        Run((C.RoomChange, new Ev.Args_RoomChange { id = 0, method = Ev.Method.Fade }));
+        Step(2);
+        Assert.Equal((1, "title(Clone)"), (rooms.childCount, rooms.GetChild(0).gameObject.name));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for Unity: an Animator without clips. States have names and lengths (1 s unless the
 // host gives one); SetTrigger and Play enter the state of that name, the default state starts when
-// the object is enabled, and when an entered state's time runs out its behaviours get OnStateExit.
+// the object is enabled, and when an entered state's time runs out its behaviours get OnStateExit;
+// a state left for another before it runs out gets OnStateExit at the next step.
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +33,7 @@ namespace UnityEngine
         [NonSerialized] string state;
         [NonSerialized] float time;
         [NonSerialized] bool exited;
+        [NonSerialized] string leftState;
 
         // Host side: attaches a behaviour to a state lasting length seconds; isDefault makes it the
         // state that starts when the object wakes.
@@ -60,6 +62,7 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer = 0, float normalizedTime = 0f)
         {
+            if (!exited && state != null && stateName != state && leftState == null) { leftState = state; }
             state = stateName;
             time = normalizedTime * Length;
             exited = false;
@@ -76,17 +79,26 @@ namespace UnityEngine
         internal override void OnEnabled()
         {
             if (!Scene.animators.Contains(this)) { Scene.animators.Add(this); }
+            state = null;
             Play(defaultState);
         }
 
         internal void Advance(float delta)
         {
+            string left = leftState;
+            leftState = null;
+            if (left != null && left != state) { Exit(left); }
             time += delta;
             if (exited || time < Length) { return; }
             exited = true;
+            Exit(state);
+        }
+
+        void Exit(string exitedState)
+        {
             foreach (Part part in parts.ToArray())
             {
-                if (part.state == state) { Scene.Guard(() => part.behaviour.OnStateExit(this, GetCurrentAnimatorStateInfo(0), 0)); }
+                if (part.state == exitedState) { Scene.Guard(() => part.behaviour.OnStateExit(this, GetCurrentAnimatorStateInfo(0), 0)); }
             }
         }
     }
