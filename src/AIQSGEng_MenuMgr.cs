@@ -652,7 +652,7 @@ public class AIQSGEng_MenuMgr : MonoBehaviour
 		{
 			try
 			{
-				var file = new FileStream(Application.persistentDataPath + "/global.ais", FileMode.Open);
+				using var file = new FileStream(Application.persistentDataPath + "/global.ais", FileMode.Open);
 				var reader = new StreamReader(file);
 				var readData = new GlobalSaveData(main.instanceName, globalFlagCount);
 				// FromJsonOverwrite over a default object keeps default values for any field

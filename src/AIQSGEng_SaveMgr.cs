@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
@@ -82,9 +83,9 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
             string[] names = str_saveNames[i].Split('/');
             try
             {
-                FileStream fileStream = new FileStream(str_saveNames[i], FileMode.Open);
+                using FileStream fileStream = new FileStream(str_saveNames[i], FileMode.Open);
 
-                BinaryFormatter formatter = new BinaryFormatter();
+                BinaryFormatter formatter = new BinaryFormatter() { Binder = new SaveDataBinder() };
                 SaveData data = (SaveData)formatter.Deserialize(fileStream);
 
                 fileStream.Dispose();
@@ -188,10 +189,11 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
 
         BinaryFormatter formatter = new BinaryFormatter();
 
-        formatter.Serialize(fileStream, saveData);
-        fileStream.Flush();
-        fileStream.Dispose();
-        fileStream.Close();
+        using (fileStream)
+        {
+            formatter.Serialize(fileStream, saveData);
+            fileStream.Flush();
+        }
 
         SaveUpdate();
     }
@@ -217,9 +219,9 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
                 cSaveSelect = forceReadIndex;
             }
 
-            FileStream fileStream = new FileStream(str_saveNames[cSaveSelect], FileMode.Open);
+            using FileStream fileStream = new FileStream(str_saveNames[cSaveSelect], FileMode.Open);
 
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter() { Binder = new SaveDataBinder() };
             data = (SaveData)formatter.Deserialize(fileStream);
 
             fileStream.Dispose();
@@ -585,6 +587,20 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
 
                 txt_time.text = GetTimeStr();
             }
+        }
+    }
+
+    // A save file is read back only as the types a SaveData holds.
+    class SaveDataBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type != typeof(SaveData) && type != typeof(TimeSpan) && type != typeof(System.Collections.Generic.List<int>))
+            {
+                throw new SerializationException(typeName);
+            }
+            return type;
         }
     }
 

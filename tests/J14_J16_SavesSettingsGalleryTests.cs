@@ -157,6 +157,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
         Assert.EndsWith("无法识别！</color>", row.txt_date.text);
         Assert.Null(row.img.sprite);
         Assert.Contains("AIQSGEng_SaveMgr 读取存档快照，失败！如果你更新了版本，请删除对应存档。", log);
+        File.Open(dataPath + "/dimensions/bad.ais", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose(); // not held open
     }
 
     [Fact]
