@@ -159,13 +159,13 @@ public class AIMRGEng_NoteSlider : MonoBehaviour
         {
             // noteSpeed is in units per second.
             activeNotes[i].anchoredPosition -= new Vector2(0, main.noteSpeed * Time.deltaTime);
-            // A note that falls below -badRange is a miss. A held long note is only missed once
-            // its tail, y + height - 100, also passes.
-            if (activeNotes[i].anchoredPosition.y < -main.badRange)
+            // A note that falls below -badRange, shifted by judgeDelay as a tap is judged, is a miss.
+            // A held long note is only missed once its tail, y + height - 100, also passes.
+            if (activeNotes[i].anchoredPosition.y + main.judgeDelay < -main.badRange)
             {
                 if (activeNotes[i].sizeDelta.y > 200)
                 {
-                    if (!is_longNote || activeNotes[i].anchoredPosition.y + activeNotes[i].sizeDelta.y - 100 < -main.badRange)
+                    if (!is_longNote || activeNotes[i].anchoredPosition.y + activeNotes[i].sizeDelta.y - 100 + main.judgeDelay < -main.badRange)
                     {
                         is_longNote = false;
                         // Decrementing i keeps the loop on the element that moved into this slot.

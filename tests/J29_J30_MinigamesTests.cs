@@ -384,6 +384,17 @@ public class J29_J30_MinigamesTests : EngineTest
         Assert.Equal("Combo: 2 / 5\n<color=#00ffff>Perfect:</color> 2\n<color=#00ff00>Good:</color> 1\n<color=#ff0000>Bad:</color> 1\n<color=#000000>Miss:</color> 1", m.txt_info.text);
     }
 
+    [Fact]
+    public void J30_Rules_LateTapWithinJudgeDelayIsNoMiss()
+    {
+        mrg.judgeDelay = 20;
+        AIMRGEng m = Song();
+        Lane(m, 0).AddNote();
+        Step(1.7f); // y -70: past -badRange, 50 from the shifted line
+        Lane(m, 0).PointerDown();
+        Assert.Equal(m.badColor, m.txt_combo.color);
+    }
+
     [Theory]
     [InlineData(3f, "x2", 3)]
     [InlineData(2.7f, "x2", 2)]
