@@ -43,7 +43,9 @@ public class AISTGEng_Boss : MonoBehaviour
 
     public void ForceFinish()
     {
-        Destroy(cBossPart);
+        if (cBossPart != null) {
+            Destroy(cBossPart.gameObject);
+        }
     }
 
     private void Awake()

@@ -102,6 +102,8 @@ public class AISTGEng_BulletSpawner : MonoBehaviour
     public void RemoveBullets()
     {
         is_working = false;
+        // Bullets of the burst that expired on their own are already destroyed.
+        handle_bullets.RemoveAll(b => b == null);
         for (int a = 0; a < handle_bullets.Count; a++)
             handle_bullets[a].GetComponent<AISTGEng_Bullet>().Exit();
         handle_bullets.RemoveRange(0, handle_bullets.Count);
@@ -119,6 +121,7 @@ public class AISTGEng_BulletSpawner : MonoBehaviour
     private void Update()
     {
         if (is_working) {
+            handle_bullets.RemoveAll(b => b == null);
             if (fx == Type_Fx.RotateToPlayer)
                 if (AISTGEng.globalAISTGEng.handle_player != null)
                     for (int a = 0; a < handle_bullets.Count; a++)

@@ -58,8 +58,8 @@ public class AISTGEng_UIMgr : MonoBehaviour
     private void Update()
     {
         bool is_InputArrow = false;
-        // Only the first touch is read each frame; any touch captures the stick, and a tracked
-        // finger is clamped to the stick bounds.
+        // The tracked finger is read each frame; with none tracked, the first touch captures the
+        // stick, and a tracked finger is clamped to the stick bounds.
         for (int i = 0; i < Input.touches.Length; i++) {
             if (cTouchFingerIndex != -1 && Input.touches[i].fingerId == cTouchFingerIndex) {
                 // Offset from the stick centre, assuming anchoredPosition is its lower-left
@@ -77,6 +77,8 @@ public class AISTGEng_UIMgr : MonoBehaviour
                 is_InputArrow = true;
                 break;
             }
+            if (cTouchFingerIndex != -1)
+                continue;
             cTouchFingerIndex = Input.touches[i].fingerId;
             // The first frame of a new touch is not clamped, so inputVector can exceed 1 here.
             Vector2 deltaPos2 = Input.touches[i].position

@@ -214,11 +214,25 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
+    public void J29_Rules_StickFollowsItsOwnFinger()
+    {
+        AISTGEng s = Shooter();
+        s.UIMgr.arrow = (RectTransform)new GameObject("arrow", true).transform;
+        s.UIMgr.arrow.sizeDelta = new Vector2(100, 100);
+        Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(100, 50) } };
+        Step(0.05f);
+        Input.touches = new[] { new Touch { fingerId = 1, position = new Vector2(0, 50) }, Input.touches[0] };
+        Step(0.05f);
+        Assert.Equal(new Vector2(1, 0), s.inputVector);
+    }
+
+    [Fact]
     public void J29_Rules_HitRespawnRestartsClearAndLastLifeFails()
     {
         stg.initBomb = 1;
         AISTGEng s = Shooter();
         AISTGEng_UIMgr u = s.UIMgr;
+        s.BossStart();
         Step(3.1f);
         u.Bomb();
         Step(0.6f);
@@ -236,6 +250,9 @@ public class J29_J30_MinigamesTests : EngineTest
         Assert.True(u.handle_btn_finish.activeSelf);
         Assert.Equal(1, Flags[7]);
         Assert.Equal(-1, engine.RoomMgr.roomId);
+        Assert.NotNull(GameObject.Find("part(Clone)"));
+        Step(0.05f);
+        Assert.True(GameObject.Find("part(Clone)") == null); // the phase goes with its part
         s.Finish();
         Step(1.1f);
         Assert.Equal((0, 1), (engine.RoomMgr.roomId, engine.RoomMgr.transform.childCount));
