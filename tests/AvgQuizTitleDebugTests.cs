@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using C = AIQSGEng_AVGPart.Command;
 
-public class J12_J20_AvgQuizTitleDebugTests : EngineTest
+public class AvgQuizTitleDebugTests : EngineTest
 {
     AIQSGEng_AVGMgr avg => engine.AVGMgr;
     readonly Sprite bg = new Sprite { name = "bg" }, ch = new Sprite { name = "ch" };
@@ -45,7 +45,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     T Last<T>(Transform t) => t.GetChild(t.childCount - 1).GetComponent<T>();
 
     [Fact]
-    public void J12_AvgScene_RunsLinesAndEndsOnLastClick()
+    public void AvgScene_RunsLinesAndEndsOnLastClick()
     {
         GameObject part = Load(Part(Id(C.BackGround, 0), (C.Front, new AIQSGEng_AVGPart.Args_IdAndImg { id = 1, res = 1 }), Text(1),
             Id(C.BackGround, -1), Text(2), Text(7)));
@@ -69,7 +69,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J12_AvgScene_BgmAndSeCommandsPlay()
+    public void AvgScene_BgmAndSeCommandsPlay()
     {
         Load(Part(Id(C.Bgm, 1), Id(C.Se, 0), Text(0)));
         Assert.DoesNotContain(log, l => l.Contains("Exception"));
@@ -81,7 +81,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J12_Rules_EachLinePlaysItsOwnVoice()
+    public void AvgScene_EachLinePlaysItsOwnVoice()
     {
         Load(Part(Text(0), Text(0), Text(0)));
         Assert.Null(engine.snds.gameObject.GetComponentInChildren<Se>());
@@ -91,7 +91,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J12_AvgScene_SkipDialogYesUnloads()
+    public void AvgScene_SkipDialogYesUnloads()
     {
         GameObject part = Load(Part(Text(0), Text(0)));
         avg.ClickSkip();
@@ -104,7 +104,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J12_Rules_FullBlackCommandsWorkInPairs()
+    public void AvgScene_FullBlackCommandsWorkInPairs()
     {
         Load(Part((C.FullBlack, null), Text(0), (C.FullBlack, null), Text(0)));
         Assert.Equal(("line0", ""), (avg.txt_fullBlack.text, avg.txt_default.text));
@@ -115,7 +115,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J12_Rules_CustomObjectsUnloadLastFirstAndGoAtEnd()
+    public void AvgScene_CustomObjectsUnloadLastFirstAndGoAtEnd()
     {
         Load(Part(Id(C.CustomGameObjectLoad, 0), Id(C.CustomGameObjectLoad, 1), (C.CustomGameObjectUnload, null), Text(0)));
         Assert.NotNull(GameObject.Find("c0(Clone)"));
@@ -125,7 +125,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J13_QuizLoad_ReplacesThePreviousQuiz()
+    public void QuizLoad_ReplacesThePreviousQuiz()
     {
         Transform q = engine.QuizMgr.transform;
         engine.QuizMgr.QuizLoad(new AIQSGEng_Event.ArgsEx_GameObject { gameObject = new GameObject("quizA") });
@@ -137,7 +137,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J17_BackToTitle_YesUnloadsAllAndStartsAfresh()
+    public void BackToTitle_YesUnloadsAllAndStartsAfresh()
     {
         AIQSGEng_Event.Args_Id a = new AIQSGEng_Event.Args_Id();
         Object.Instantiate(EventPrefab(true, (AIQSGEng_Event.Command.ItemAdd, a), (AIQSGEng_Event.Command.DocumentAdd, a),
@@ -166,7 +166,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J18_Console_CommandsActAndReportToThePanel()
+    public void Console_CommandsActAndReportToThePanel()
     {
         foreach (string line in new[] { "help", "ig 2", "il", "fs 3 7", "fl", "gfs 1 5", "gfl", "rc 1", "xyz", "" }) { scene.console.InputEnd(line); }
         Assert.Contains(log, l => l.StartsWith("clr：清除输出窗口。\n"));
@@ -180,7 +180,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J18_DebugPanel_ErrorsOpenItAndItStopsAtTwentyUntilClr()
+    public void DebugPanel_ErrorsOpenItAndItStopsAtTwentyUntilClr()
     {
         AIQSGEng_MenuMgr m = engine.MenuMgr;
         scene.console.InputEnd("sfr 0");
@@ -195,7 +195,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J19_Dialogs_YesNoCallsBackAndRemovesItselfAfterHide()
+    public void Dialogs_YesNoCallsBackAndRemovesItselfAfterHide()
     {
         int yes = 0, no = 0;
         Dlg_User_YesNo Dlg(bool hasNo)
@@ -216,7 +216,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J19_Dialogs_GetItemAndMissionShowTheirContent()
+    public void Dialogs_GetItemAndMissionShowTheirContent()
     {
         Transform t = engine.MenuMgr.transform;
         engine.SaveMgr.ItemAdd(new AIQSGEng_Event.Args_Id { id = 1 });
@@ -234,7 +234,7 @@ public class J12_J20_AvgQuizTitleDebugTests : EngineTest
     }
 
     [Fact]
-    public void J20_ToolsBar_SwitchesEnablesAndSounds()
+    public void ToolsBar_SwitchesEnablesAndSounds()
     {
         AIQSGEng_MenuMgr m = engine.MenuMgr;
         m.ToolsChange(false);

@@ -3,13 +3,13 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class J29_J30_MinigamesTests : EngineTest
+public class MinigamesTests : EngineTest
 {
     AISTGEng stg;
     AISTGEng_BossPart part;
     AIMRGEng mrg;
 
-    public J29_J30_MinigamesTests()
+    public MinigamesTests()
     {
         StgPrefabs();
         MrgPrefabs();
@@ -119,7 +119,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J29_Shooter_FightPaysScoreRecordsHighScoreAndReturns()
+    public void Shooter_FightPaysScoreRecordsHighScoreAndReturns()
     {
         System.BitConverter.GetBytes(1000u).CopyTo(engine.MenuMgr.globalSaveData.globalFlags, 4);
         engine.RoomMgr.RoomChange(new AIQSGEng_Event.Args_RoomChange { id = 1 });
@@ -160,7 +160,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J29_Rules_PointsBecomeBombsUpToMaxBomb()
+    public void Shooter_PointsBecomeBombsUpToMaxBomb()
     {
         AISTGEng s = Shooter();
         AISTGEng_UIMgr u = s.UIMgr;
@@ -177,7 +177,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J29_Rules_BombSpendsOneAndClearsEnemyBulletsOnceAtATime()
+    public void Shooter_BombSpendsOneAndClearsEnemyBulletsOnceAtATime()
     {
         stg.initBomb = 2;
         AISTGEng s = Shooter();
@@ -200,7 +200,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J29_Rules_SlowOnMovesAtSlowSpeed()
+    public void Shooter_SlowOnMovesAtSlowSpeed()
     {
         AISTGEng s = Shooter();
         Input.SetAxis("Horizontal", 1);
@@ -214,7 +214,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J29_Rules_StickFollowsItsOwnFinger()
+    public void Shooter_StickFollowsItsOwnFinger()
     {
         AISTGEng s = Shooter();
         s.UIMgr.arrow = (RectTransform)new GameObject("arrow", true).transform;
@@ -227,7 +227,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J29_Rules_HitRespawnRestartsClearAndLastLifeFails()
+    public void Shooter_HitRespawnRestartsClearAndLastLifeFails()
     {
         stg.initBomb = 1;
         AISTGEng s = Shooter();
@@ -259,7 +259,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J29_Rules_TimedOutPhasePaysDrainedBonus()
+    public void Shooter_TimedOutPhasePaysDrainedBonus()
     {
         (part.bonus, part.bonusDecSpeed, part.totalTime) = (1000, 10, 2);
         AISTGEng s = Shooter();
@@ -273,7 +273,7 @@ public class J29_J30_MinigamesTests : EngineTest
     [InlineData(1, false, 0.3f, 1, 1f)]
     [InlineData(2, false, 0.15f, 5, 1f)]
     [InlineData(3, false, 0.15f, 5, 0.5f)]
-    public void J29_Rules_Flag19PicksDifficulty(byte level, bool gravity, float radius, int lives, float timeScale)
+    public void Shooter_Flag19PicksDifficulty(byte level, bool gravity, float radius, int lives, float timeScale)
     {
         AISTGEng s = Shooter(level);
         Step(1);
@@ -286,7 +286,7 @@ public class J29_J30_MinigamesTests : EngineTest
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public void J29_Rules_LoadingOrTitleRemovesShooterAndLauncher(bool load)
+    public void Shooter_LoadingOrTitleRemovesShooterAndLauncher(bool load)
     {
         if (load)
         {
@@ -361,7 +361,7 @@ public class J29_J30_MinigamesTests : EngineTest
     static AIMRGEng_NoteSlider Lane(AIMRGEng m, int i) => Rs(m).noteSliders[i];
 
     [Fact]
-    public void J30_Rhythm_SongJudgesPointerHitsAndShowsResult()
+    public void Rhythm_SongJudgesPointerHitsAndShowsResult()
     {
         AIMRGEng m = Song();
         Assert.Equal(0, engine.MenuMgr.canvasGroup_tools.alpha);
@@ -384,7 +384,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J30_Rules_JudgesByDistanceWithStreaks()
+    public void Rhythm_JudgesByDistanceWithStreaks()
     {
         AIMRGEng m = Song();
         AIMRGEng_NoteSlider lane = Lane(m, 0);
@@ -402,7 +402,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J30_Rules_LateTapWithinJudgeDelayIsNoMiss()
+    public void Rhythm_LateTapWithinJudgeDelayIsNoMiss()
     {
         mrg.judgeDelay = 20;
         AIMRGEng m = Song();
@@ -417,7 +417,7 @@ public class J29_J30_MinigamesTests : EngineTest
     [InlineData(2.7f, "x2", 2)]
     [InlineData(2.5f, "x-1", 1)]
     [InlineData(1f, "x-1", 0)]
-    public void J30_Rules_LongNoteJudgedByTailOnRelease(float hold, string combo, int judge)
+    public void Rhythm_LongNoteJudgedByTailOnRelease(float hold, string combo, int judge)
     {
         AIMRGEng m = Song();
         AIMRGEng_NoteSlider lane = Lane(m, 0);
@@ -440,7 +440,7 @@ public class J29_J30_MinigamesTests : EngineTest
     [InlineData(3, "B")]
     [InlineData(4, "A")]
     [InlineData(5, "S")]
-    public void J30_Rules_RankThresholds(int reached, string rank)
+    public void Rhythm_RankThresholds(int reached, string rank)
     {
         // One perfect hit (310) reaches the first `reached` of D, C, B, A, S.
         int T(int i) => i <= reached ? 310 : 311;
@@ -454,7 +454,7 @@ public class J29_J30_MinigamesTests : EngineTest
     }
 
     [Fact]
-    public void J30_Rules_RecordGoesToTheNextRun()
+    public void Rhythm_RecordGoesToTheNextRun()
     {
         // A perfect (310) sets the record; a good (110) on the next run does not beat it.
         foreach (float wait in new[] { 1f, 0.8f })

@@ -9,7 +9,7 @@ using Id = AIQSGEng_Event.Args_Id;
 using IV = AIQSGEng_Event.Args_IdAndValue;
 using SA = AIQSGEng_Event.Args_Save;
 
-public class J14_J16_SavesSettingsGalleryTests : EngineTest
+public class SavesSettingsGalleryTests : EngineTest
 {
     AIQSGEng_SaveMgr S => engine.SaveMgr;
     AIQSGEng_MenuMgr M => engine.MenuMgr;
@@ -37,7 +37,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J14_Saves_NewListsSlotAndSelectShowsHandlesPerArgs()
+    public void Saves_NewListsSlotAndSelectShowsHandlesPerArgs()
     {
         Run((C.SaveSlotsShow, new SA { save = true }));
         Assert.True(S.handle_new.activeSelf);
@@ -60,7 +60,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J14_Saves_LoadRestoresTheSavedRun()
+    public void Saves_LoadRestoresTheSavedRun()
     {
         Run((C.RoomChange, new AIQSGEng_Event.Args_RoomChange { id = 1 }), (C.FlagSet, new IV { id = 4, value = 6 }),
             (C.ItemAdd, new Id { id = 2 }), (C.DocumentAdd, new Id { id = 1 }),
@@ -90,7 +90,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J14_Saves_OverwriteThenDeleteSlot()
+    public void Saves_OverwriteThenDeleteSlot()
     {
         S.MenuSaveShow();
         New("a");
@@ -109,7 +109,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J14_PlayTime_CountsOutsideTitleAndGetTimeStopsIt()
+    public void PlayTime_CountsOutsideTitleAndGetTimeStopsIt()
     {
         scene.console.InputEnd("rc 1");
         Step(1.5f);
@@ -130,7 +130,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     [Theory]
     [InlineData("other", 1)]
     [InlineData("example", 2)]
-    public void J14_Rules_LoadRefusesForeignSaveButSfrForcesIt(string instance, int version)
+    public void Saves_LoadRefusesForeignSaveButSfrForcesIt(string instance, int version)
     {
         S.MenuSaveShow();
         S.saveData.saveInstance = instance;
@@ -148,7 +148,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J14_Rules_UnreadableSlotIsListedAsUnreadable()
+    public void Saves_UnreadableSlotIsListedAsUnreadable()
     {
         Directory.CreateDirectory(dataPath + "/dimensions");
         File.WriteAllText(dataPath + "/dimensions/bad.ais", "garbage");
@@ -161,7 +161,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J15_Settings_LocaleSetSwitchesMenuRowsAndTexts()
+    public void Settings_LocaleSetSwitchesMenuRowsAndTexts()
     {
         Run((C.ItemAdd, new Id { id = 0 }), (C.DocumentAdd, new Id { id = 0 }),
             (C.MissionStart, new Id { id = 0 }));
@@ -175,7 +175,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J15_GlobalSave_WrittenOnChangeOnlyAndReadBackOnStart()
+    public void GlobalSave_WrittenOnChangeOnlyAndReadBackOnStart()
     {
         M.SaveCheck();
         File.Delete(Global);
@@ -201,7 +201,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J15_GlobalSave_DeleteRemovesFileAndResetsData()
+    public void GlobalSave_DeleteRemovesFileAndResetsData()
     {
         M.LocaleSet(1);
         scene.console.InputEnd("gfs 1 5");
@@ -219,7 +219,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     [InlineData("other", 1, "实例名不匹配，该存档的实例名为other。")]
     [InlineData("example", 33, "失败！如果你更新了版本")]
     [InlineData(null, 0, "失败！如果你更新了版本")]
-    public void J15_Rules_BadGlobalSaveFallsBackToDefaults(string instance, int flags, string error)
+    public void Settings_BadGlobalSaveFallsBackToDefaults(string instance, int flags, string error)
     {
         File.WriteAllText(Global, instance == null ? "not json" : "{\"globalSaveInstance\":\"" + instance +
             "\",\"localeId\":1,\"bgmVol\":0.3,\"seVol\":0.3,\"vocalVol\":0.3,\"globalFlags\":[" + string.Join(",", Enumerable.Repeat(5, flags)) + "]}");
@@ -232,7 +232,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J16_Gallery_TilesShowAndButtonAppearsWithGlobalFlag0()
+    public void Gallery_TilesShowAndButtonAppearsWithGlobalFlag0()
     {
         Run((C.GalleryShow, null));
         Assert.True(M.ani_gallery.GetBool("switch"));
@@ -247,7 +247,7 @@ public class J14_J16_SavesSettingsGalleryTests : EngineTest
     }
 
     [Fact]
-    public void J16_Gallery_ClicksPlayShowAndRestore()
+    public void Gallery_ClicksPlayShowAndRestore()
     {
         Run((C.Bgm, new Id { id = 0 }));
         Step(1.1f);

@@ -2,10 +2,10 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class J01_EngineStartTests : EngineTest
+public class EngineStartTests : EngineTest
 {
     [Fact]
-    public void J01_EngineStart_CreatesGlobalSaveAndShowsTitleRoom()
+    public void EngineStart_CreatesGlobalSaveAndShowsTitleRoom()
     {
         Assert.Equal(new[] { "AIQSGEng_MenuMgr 新建全局存档，已完成。", "AIQSGEng 完成初始化。" }, log);
         Assert.True(File.Exists(dataPath + "/global.ais"));

@@ -5,7 +5,7 @@ using C = AIQSGEng_Event.Command;
 using Ev = AIQSGEng_Event;
 using T = AIQSGEng_Trigger.Type;
 
-public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
+public class RoomsEventsTriggersFlagsTests : EngineTest
 {
     static object IV(int id, int value) => new Ev.Args_IdAndValue { id = id, value = (byte)value };
     static object Id(int id) => new Ev.Args_Id { id = id };
@@ -42,7 +42,7 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
     }
 
     [Fact]
-    public void J02_RoomChange_OldRoomStaysUntilEnterEndsAndInitRoomResetsTimer()
+    public void RoomChange_OldRoomStaysUntilEnterEndsAndInitRoomResetsTimer()
     {
         Transform rooms = engine.RoomMgr.transform;
         Step(1);
@@ -80,7 +80,7 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
     }
 
     [Fact]
-    public void J03_StoryEvents_All24CommandsReachTheirHandlers()
+    public void StoryEvents_All24CommandsReachTheirHandlers()
     {
         GameObject avg = new GameObject("avg", true);
         AIQSGEng_AVGPart part = avg.AddComponent<AIQSGEng_AVGPart>();
@@ -130,7 +130,7 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
     }
 
     [Fact]
-    public void J03_StoryEvents_InitRunRunsAtStartOnlyOnActiveObjects()
+    public void StoryEvents_InitRunRunsAtStartOnlyOnActiveObjects()
     {
         GameObject inactive = EventPrefab(true, (C.FlagSet, IV(2, 1)));
         inactive.SetActive(false);
@@ -153,7 +153,7 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
     [InlineData(T.LocaleValueIs, 1, false)]
     [InlineData(T.hasItem, 0, false)]
     [InlineData(T.hasNoItem, 0, true)]
-    public void J04_ConditionalObjects_EachTypeFollowsItsCondition(T type, int value, bool before)
+    public void ConditionalObjects_EachTypeFollowsItsCondition(T type, int value, bool before)
     {
         GameObject handle = Trigger(type, value).handle;
         Assert.Equal(before, handle.activeSelf);
@@ -164,7 +164,7 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
     }
 
     [Fact]
-    public void J04_ConditionalObjects_DisabledRoomKeepsStateAndDestroyedTriggerUnsubscribes()
+    public void ConditionalObjects_DisabledRoomKeepsStateAndDestroyedTriggerUnsubscribes()
     {
         GameObject handle = Trigger(T.FlagValueIs, 4).handle;
         AIQSGEng.globalRoom.triggerDisabled = true;
@@ -185,7 +185,7 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
     }
 
     [Fact]
-    public void J04_TriggerOnAniEnd_HidesOnEnableAndShowsWhenAniEndStateEnds()
+    public void TriggerOnAniEnd_HidesOnEnableAndShowsWhenAniEndStateEnds()
     {
         GameObject obj = new GameObject("onAniEnd", true);
         Animator ani = obj.AddComponent<Animator>();
@@ -208,7 +208,7 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
     }
 
     [Fact]
-    public void J04_Rules_ComparisonsAreStrictAndItemChecksReadTheSelectedItemOnly()
+    public void ConditionalObjects_ComparisonsAreStrictAndItemChecksReadTheSelectedItemOnly()
     {
         GameObject more = Trigger(T.FlagValueMoreThan, 3).handle;
         GameObject has = Trigger(T.hasItem, 0).handle;
@@ -226,7 +226,7 @@ public class J02_J05_RoomsEventsTriggersFlagsTests : EngineTest
     }
 
     [Fact]
-    public void J05_Flags_SetChangeAndGlobalFlagsSavedAtOnceAndReadBackOnNextStart()
+    public void Flags_SetChangeAndGlobalFlagsSavedAtOnceAndReadBackOnNextStart()
     {
         Run((C.FlagSet, IV(0, 5)), (C.FlagChange, IV(0, 2)), (C.GlobalFlagSet, IV(1, 250)));
         Assert.Equal(7, engine.SaveMgr.saveData.flags[0]);

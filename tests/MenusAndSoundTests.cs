@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using C = AIQSGEng_Event.Command;
 
-public class J06_J11_MenusAndSoundTests : EngineTest
+public class MenusAndSoundTests : EngineTest
 {
     AIQSGEng_MenuMgr menu => engine.MenuMgr;
 
@@ -21,7 +21,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J06_Items_AddSelectOpenDetailsAndClear()
+    public void Items_AddSelectOpenDetailsAndClear()
     {
         Run(Cmd(C.ItemAdd, 0), Cmd(C.ItemAdd, 1));
         Assert.Equal(2, menu.items.childCount);
@@ -53,7 +53,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J06_Items_SecondClickOnItemWithQuizLoadsQuiz()
+    public void Items_SecondClickOnItemWithQuizLoadsQuiz()
     {
         menu.itemInfos[2].prefab_quiz = new GameObject("quiz", true);
         Run(Cmd(C.ItemAdd, 2));
@@ -66,7 +66,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J07_DocumentsAndImages_AddClickShowAfterChangeAndDelete()
+    public void DocumentsAndImages_AddClickShowAfterChangeAndDelete()
     {
         Run(Cmd(C.DocumentAdd, 0), Cmd(C.ImageAdd, 1));
         Assert.Equal("旧报纸：镇上的钟楼在", menu.handle_documents[0].txt.text);
@@ -97,7 +97,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J08_Party_AddAndDeleteCopiesUnderParties()
+    public void Party_AddAndDeleteCopiesUnderParties()
     {
         Run(Cmd(C.PartyAdd, 1), Cmd(C.PartyAdd, 0));
         Assert.Equal("party1(Clone)", menu.parties.GetChild(0).gameObject.name);
@@ -111,7 +111,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J09_Missions_StartClickAndEnd()
+    public void Missions_StartClickAndEnd()
     {
         Run(Cmd(C.MissionStart, 0));
         Assert.Equal("找到钟楼的钥匙。\n它", menu.handle_missions[0].txt.text);
@@ -135,7 +135,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J10_Music_CrossfadeTipMuteAndFadeOut()
+    public void Music_CrossfadeTipMuteAndFadeOut()
     {
         Run(Cmd(C.Bgm, 0));
         Assert.Equal(1, Count(engine.AVGMgr.transform, "BgmTip(Clone)"));
@@ -170,7 +170,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J10_Music_VolSetMarksChangeForSaveCheck()
+    public void Music_VolSetMarksChangeForSaveCheck()
     {
         string file = dataPath + "/global.ais";
         AIQSGEng_MenuMgr.GlobalSaveData read = new AIQSGEng_MenuMgr.GlobalSaveData("", 0);
@@ -186,7 +186,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J11_Se_PlaysAtSeVolumeAndRemovesItselfWhenClipEnds()
+    public void Se_PlaysAtSeVolumeAndRemovesItselfWhenClipEnds()
     {
         menu.globalSaveData.seVol = 0.4f;
         GameObject e = EventPrefab(false, Cmd(C.Se, 0));
@@ -204,7 +204,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     [Theory]
     [InlineData(true, 0.7f)]
     [InlineData(false, 0.4f)]
-    public void J11_Rules_VoiceUsesVocalVolumeAndNoClipIsRemovedAtOnce(bool withClip, float volume)
+    public void Se_VoiceUsesVocalVolumeAndNoClipIsRemovedAtOnce(bool withClip, float volume)
     {
         menu.globalSaveData.seVol = 0.4f;
         menu.globalSaveData.vocalVol = 0.7f;
@@ -216,7 +216,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J06_J07_Rules_DeleteRenumbersLaterRowsAndClearsSelection()
+    public void ItemsAndDocuments_DeleteRenumbersLaterRowsAndClearsSelection()
     {
         Run(Cmd(C.ItemAdd, 0), Cmd(C.ItemAdd, 1), Cmd(C.ItemAdd, 2), Cmd(C.DocumentAdd, 0), Cmd(C.DocumentAdd, 1), Cmd(C.DocumentAdd, 2));
         menu.handle_items[2].Click();
@@ -238,7 +238,7 @@ public class J06_J11_MenusAndSoundTests : EngineTest
     }
 
     [Fact]
-    public void J06_J09_Rules_LocaleSetRedrawsRowsAndTextsInEnglish()
+    public void Menus_LocaleSetRedrawsRowsAndTextsInEnglish()
     {
         Run(Cmd(C.ItemAdd, 2), Cmd(C.ItemAdd, 0), Cmd(C.DocumentAdd, 0), Cmd(C.MissionStart, 0));
         menu.handle_items[0].Click();

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using D = QuizPart_ScrollCube.Type_DragMethod;
 
-public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
+public class WidgetsAndPuzzlesTests : EngineTest
 {
     static GameObject Go(string n, GameObject p = null, bool on = true)
     {
@@ -53,7 +53,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J21_Fps_AveragesFramesInUnscaledTime()
+    public void Fps_AveragesFramesInUnscaledTime()
     {
         Fps f = Add<Fps>(null);
         (f.txt, f.updateFreq) = (On<Text>(f), 0.48f);
@@ -65,7 +65,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J22_TxtVersion_FillsLocaleFormat()
+    public void TxtVersion_FillsLocaleFormat()
     {
         engine.MenuMgr.globalSaveData.localeId = 1;
         engine.SaveMgr.instanceVersion = 7;
@@ -75,7 +75,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J23_AutoText_CopiesTarget()
+    public void AutoText_CopiesTarget()
     {
         AutoText a = Add<AutoText>(null);
         (a.txt, a.str_target) = (On<InputField>(a), "fs 3 7");
@@ -85,7 +85,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J24_BlackCover_SizesBars()
+    public void BlackCover_SizesBars()
     {
         BlackCover b = Add<BlackCover>(null);
         (b.l, b.r, b.u, b.d, b.canvas, b.mainTransform) = (R(b), R(b), R(b), R(b), R(b), R(b));
@@ -97,7 +97,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J25_DestroySelf_ClickDestroysSelf()
+    public void DestroySelf_ClickDestroysSelf()
     {
         GameObject dlg = Go("dlg");
         Add<DestroySelf>(dlg).self = dlg;
@@ -108,7 +108,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J26_QuikInstantiate_FillsGrid()
+    public void QuikInstantiate_FillsGrid()
     {
         QuikInstantiate q = Add<QuikInstantiate>(null);
         (q.prefab, q.gridLayout, q.sizeOfPrefab) = (Go("cell"), On<GridLayoutGroup>(q), new Vector2(300, 300));
@@ -124,7 +124,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J27_NewsDiary_ShowsPeriodsAndSwitchesHandles()
+    public void NewsDiary_ShowsPeriodsAndSwitchesHandles()
     {
         News_Diary_CheckApply n = Add<News_Diary_CheckApply>(null);
         (n.handle_apply, n.handle_refuse, n.txt, n.flagId, n.timeDelay) = (Go("a", n.gameObject, false), Go("r", n.gameObject, false), On<Text>(n), 3, 60);
@@ -140,7 +140,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J28_SpaceLink_InstanceLivesWithLinker()
+    public void SpaceLink_InstanceLivesWithLinker()
     {
         AIQSGEng_SpaceLink s = Add<AIQSGEng_SpaceLink>(null);
         s.prefab = Go("bg");
@@ -173,7 +173,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J31_Circuit_TogglesCrossAndSolves()
+    public void Circuit_TogglesCrossAndSolves()
     {
         Quiz_Circuit c = Circuit(4, 2, new[] { 3 }, new[] { 0, 1, 2, 3 });
         Assert.Equal("0001", Lit(c));
@@ -188,7 +188,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J31_Rules_CrossStopsAtRowEdges()
+    public void Circuit_CrossStopsAtRowEdges()
     {
         Quiz_Circuit c = Circuit(6, 3, new int[0], new[] { 0 });
         Assert.Equal("011001", Lit(c, 2));
@@ -206,7 +206,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     static string Code(Quiz_Password p) => p.txts[0].text + p.txts[1].text;
 
     [Fact]
-    public void J32_Password_RightCodeRunsEventAndCloses()
+    public void Password_RightCodeRunsEventAndCloses()
     {
         Quiz_Password p = Password();
         Assert.Equal("AA", Code(p));
@@ -238,7 +238,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     static float Y(QuizPart_Roll e) => ((RectTransform)e.transform).anchoredPosition.y;
 
     [Fact]
-    public void J33_Roll_ArrowRaisesPointedStrip()
+    public void Roll_ArrowRaisesPointedStrip()
     {
         Quiz_Roll r = Roll(new[] { 0, 1 }, new[] { 1, 2 });
         Quiz_Roll_Arrow a = r.gameObject.GetComponentInChildren<Quiz_Roll_Arrow>();
@@ -263,7 +263,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J32_J33_Rules_WrapAround()
+    public void PasswordAndRoll_WrapAround()
     {
         Quiz_Password p = Password();
         p.ClickDown(0);
@@ -287,7 +287,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     [InlineData(D.LimitHorizontal, 100f, 0f)]
     [InlineData(D.LimitVertical, 0f, 60f)]
     [InlineData(D.LimitAll, 0f, 0f)]
-    public void J34_ScrollCube_DragsPerMethodAndFinishes(D m, float x, float y)
+    public void ScrollCube_DragsPerMethodAndFinishes(D m, float x, float y)
     {
         Quiz_ScrollCube q = Add<Quiz_ScrollCube>(null);
         (q.canvasGroup, q.backGround, q.backGroundCount) = (On<CanvasGroup>(q), Go("bg", q.gameObject).transform, 3);
@@ -320,7 +320,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     static float[] A(Image[] imgs) => System.Array.ConvertAll(imgs, i => i.color.a);
 
     [Fact]
-    public void J35_Mirrored_FadesAndRunsEventOnce()
+    public void Mirrored_FadesAndRunsEventOnce()
     {
         Quiz_Mirrowed_Dimension m = Add<Quiz_Mirrowed_Dimension>(null);
         (m.sliders, m.imgs, m.handle_4ths) = (new Slider[3], new Image[3], new GameObject[4]);
@@ -358,7 +358,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J36_Rebuilds_SplashesPauseClockThenFinish()
+    public void Rebuilds_SplashesPauseClockThenFinish()
     {
         Quiz_Rebuilds q = Rebuilds(20);
         QuizPart_Rebuilds_Secret s = q.gameObject.GetComponentInChildren<QuizPart_Rebuilds_Secret>();
@@ -388,7 +388,7 @@ public class J21_J36_WidgetsAndPuzzlesTests : EngineTest
     }
 
     [Fact]
-    public void J36_Rules_FailsWhenTimeRunsOut()
+    public void Rebuilds_FailsWhenTimeRunsOut()
     {
         Quiz_Rebuilds q = Rebuilds(11);
         Text txt = q.txt_time;
