@@ -35,7 +35,7 @@ public class AIQSGEng_MenuMgr : MonoBehaviour
 
 		public GlobalSaveData(string instanceName, int globalFlagCount)
 		{
-			globalSaveVersion = 1;
+			globalSaveVersion = AIQSGEng.GlobalSaveVersion;
 			globalSaveInstance = instanceName;
 
 			localeId = 0;

@@ -96,7 +96,7 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
 
                 handle_saves.Add(Instantiate(prefab_save, saves).GetComponent<Save>());
                 handle_saves[handle_saves.Count - 1].Set(this, i, names[names.Length - 1],
-                    File.GetLastWriteTime(str_saveNames[i]).ToString() + string.Format(data.saveVersion == 1 ? versionStable : versionWarning, data.saveVersion),
+                    File.GetLastWriteTime(str_saveNames[i]).ToString() + string.Format(data.saveVersion == AIQSGEng.SaveVersion ? versionStable : versionWarning, data.saveVersion),
                     Sprite.Create(texture, new Rect(0, 0, 320, 180), Vector2.zero));
             }
             catch
@@ -624,7 +624,7 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
 
         public SaveData(string saveInstance, int instanceVersion, int flagCount)
         {
-            saveVersion = 1;
+            saveVersion = AIQSGEng.SaveVersion;
 
             this.saveInstance = saveInstance;
             this.instanceVersion = instanceVersion;

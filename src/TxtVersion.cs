@@ -8,17 +8,17 @@ public class TxtVersion : MonoBehaviour {
     public string[] str_versionFormat;
 
     /// <summary>
-    /// The format string is chosen by locale, and placeholders 2 to 4 are fixed at 1. A literal \n
-    /// in the format becomes a line break.
+    /// The format string is chosen by locale, and placeholders 2 to 4 are the engine, global save and
+    /// save versions. A literal \n in the format becomes a line break.
     /// </summary>
     void Start() {
         txt.text = string.Format(
             str_versionFormat[(int)main.main.main.MenuMgr.globalSaveData.localeId],
             /*0*/Application.productName,
             /*1*/Application.version,
-            /*2*/1,
-            /*3*/1,
-            /*4*/1,
+            /*2*/AIQSGEng.EngVersion,
+            /*3*/AIQSGEng.GlobalSaveVersion,
+            /*4*/AIQSGEng.SaveVersion,
             /*5*/main.main.main.SaveMgr.instanceVersion
         ).Replace(@"\n", "\n");
     }
