@@ -103,8 +103,8 @@ public class AIQSGEng_AVGMgr : MonoBehaviour
     {
         GameObject obj = Instantiate(prefab_dlg_user_yesNo, transform);
         Dlg_User_YesNo cDlg_User_YesNo = obj.GetComponent<Dlg_User_YesNo>();
-        // localeId is cast to an index into str_skip, so str_skip needs one entry for each locale.
-        cDlg_User_YesNo.Set(str_skip[(int)main.MenuMgr.globalSaveData.localeId], AVGUnload, true, null);
+        // localeId indexes str_skip, so str_skip needs one entry for each locale.
+        cDlg_User_YesNo.Set(str_skip[main.MenuMgr.globalSaveData.localeId], AVGUnload, true, null);
     }
 
     public void AVGPartRun()

@@ -112,7 +112,7 @@ public class AIQSGEng_AVGPart : MonoBehaviour {
 
     void Start() {
         // Lines are split on CRLF only, so a file with bare LF endings yields a single line.
-        str_res = res[(int)main.main.MenuMgr.globalSaveData.localeId].text.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+        str_res = res[main.main.MenuMgr.globalSaveData.localeId].text.Split(new string[] { "\r\n" }, StringSplitOptions.None);
         for (int a = 0; a < str_res.Length; a++) {
             str_res[a] = str_res[a].Replace(@"\n", "\n");
         }

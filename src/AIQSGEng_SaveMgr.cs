@@ -140,7 +140,7 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
     public void ClickSave()
     {
         Instantiate(prefab_dlg_user_yesNo, transform).GetComponent<Dlg_User_YesNo>().Set(
-            str_save[(int)main.MenuMgr.globalSaveData.localeId], Save);
+            str_save[main.MenuMgr.globalSaveData.localeId], Save);
     }
 
     public void Save()
@@ -201,7 +201,7 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
     public void ClickLoad()
     {
         Instantiate(prefab_dlg_user_yesNo, transform).GetComponent<Dlg_User_YesNo>().Set(
-            str_load[(int)main.MenuMgr.globalSaveData.localeId], Load);
+            str_load[main.MenuMgr.globalSaveData.localeId], Load);
     }
 
     public void Load()
@@ -232,7 +232,7 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
                 if (data.saveInstance != main.instanceName
                     || data.instanceVersion != instanceVersion)
                 {
-                    string str = str_saveInstanceError[(int)main.MenuMgr.globalSaveData.localeId].Replace("\\n", "\n");
+                    string str = str_saveInstanceError[main.MenuMgr.globalSaveData.localeId].Replace("\\n", "\n");
                     Instantiate(prefab_dlg_user_yesNo, transform).GetComponent<Dlg_User_YesNo>().Set(
                         string.Format(str, data.saveInstance, data.instanceVersion), null, false);
                     return;
@@ -301,7 +301,7 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
     public void ClickDelete()
     {
         Instantiate(prefab_dlg_user_yesNo, transform).GetComponent<Dlg_User_YesNo>().Set(
-            str_delete[(int)main.MenuMgr.globalSaveData.localeId], Delete);
+            str_delete[main.MenuMgr.globalSaveData.localeId], Delete);
     }
 
     public void Delete()
@@ -344,7 +344,7 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
 
         Instantiate(main.MenuMgr.prefab_dlg_user_getItem, main.MenuMgr.transform).GetComponent<Dlg_User_GetItem>().Set(
             main.MenuMgr.itemInfos[saveData.items[saveData.items.Count - 1]].res, 
-            main.MenuMgr.itemInfos[saveData.items[saveData.items.Count - 1]].name[(int)main.MenuMgr.globalSaveData.localeId]);
+            main.MenuMgr.itemInfos[saveData.items[saveData.items.Count - 1]].name[main.MenuMgr.globalSaveData.localeId]);
         Instantiate(main.prefab_se, main.snds).GetComponent<Se>().Set(main, false, res_itemGet);
     }
 

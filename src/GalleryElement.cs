@@ -36,7 +36,7 @@ public class GalleryElement : MonoBehaviour {
             case Type.Video:
                 img.sprite = main.gallery_videoInfo[this.id].res_img;
                 // The name is picked by locale, so str_name needs an entry for every localeId.
-                txt_name.text = main.gallery_videoInfo[this.id].str_name[(int)main.globalSaveData.localeId];
+                txt_name.text = main.gallery_videoInfo[this.id].str_name[main.globalSaveData.localeId];
                 break;
         }
     }

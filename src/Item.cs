@@ -28,7 +28,7 @@ public class Item : MonoBehaviour {
         switch (type) {
             case Type.Item:
                 img.sprite = main.itemInfos[id].res;
-                txt.text = main.itemInfos[id].name[(int)main.globalSaveData.localeId];
+                txt.text = main.itemInfos[id].name[main.globalSaveData.localeId];
                 break;
             case Type.Document:
                 img.sprite = main.res_documentImage;

@@ -22,7 +22,7 @@ public class Quiz_Mirrowed_Dimension : MonoBehaviour
         {
             // Alpha is the distance divided by 2, so 0 when correct, 0.5 one step away and 1 two
             // steps away.
-            imgs[i].color = new Color(1, 1, 1, Mathf.Abs((int)(sliders[i].value) - correctPos[i]) / 2.0f * 1);
+            imgs[i].color = new Color(1, 1, 1, Mathf.Abs((int)(sliders[i].value) - correctPos[i]) / 2.0f);
         }
 
         CorrectCheck();

@@ -13,7 +13,7 @@ public class TxtVersion : MonoBehaviour {
     /// </summary>
     void Start() {
         txt.text = string.Format(
-            str_versionFormat[(int)main.main.main.MenuMgr.globalSaveData.localeId],
+            str_versionFormat[main.main.main.MenuMgr.globalSaveData.localeId],
             /*0*/Application.productName,
             /*1*/Application.version,
             /*2*/AIQSGEng.EngVersion,
