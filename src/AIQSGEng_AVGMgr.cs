@@ -101,10 +101,8 @@ public class AIQSGEng_AVGMgr : MonoBehaviour
 
     public void ClickSkip()
     {
-        GameObject obj = Instantiate(prefab_dlg_user_yesNo, transform);
-        Dlg_User_YesNo cDlg_User_YesNo = obj.GetComponent<Dlg_User_YesNo>();
         // localeId indexes str_skip, so str_skip needs one entry for each locale.
-        cDlg_User_YesNo.Set(str_skip[main.MenuMgr.globalSaveData.localeId], AVGUnload, true, null);
+        Instantiate(prefab_dlg_user_yesNo, transform).GetComponent<Dlg_User_YesNo>().Set(str_skip[main.MenuMgr.globalSaveData.localeId], AVGUnload, true, null);
     }
 
     public void AVGPartRun()
@@ -178,14 +176,11 @@ public class AIQSGEng_AVGMgr : MonoBehaviour
     public void Bgm(System.Object args)
     {
         // Converts the scene's own Args_Id into the event type that RoomMgr.Bgm expects.
-        AIQSGEng_Event.Args_Id cArgs = new AIQSGEng_Event.Args_Id();
-        cArgs.id = ((AIQSGEng_AVGPart.Args_Id)args).id;
-        main.RoomMgr.Bgm(cArgs);
+        main.RoomMgr.Bgm(new AIQSGEng_Event.Args_Id { id = ((AIQSGEng_AVGPart.Args_Id)args).id });
     }
     public void Se(System.Object args)
     {
-        AIQSGEng_AVGPart.ArgsEx_Res_Snd cArgs = (AIQSGEng_AVGPart.ArgsEx_Res_Snd)args;
-        Instantiate(main.prefab_se, main.snds).GetComponent<Se>().Set(main, false, cArgs.res);
+        Instantiate(main.prefab_se, main.snds).GetComponent<Se>().Set(main, false, ((AIQSGEng_AVGPart.ArgsEx_Res_Snd)args).res);
     }
     public void FullBlack(System.Object args)
     {

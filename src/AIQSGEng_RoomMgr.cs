@@ -95,8 +95,7 @@ public class AIQSGEng_RoomMgr : MonoBehaviour
     //房间初始化
     public void RoomInit()
     {
-        AIQSGEng_Event.Args_RoomChange args = new AIQSGEng_Event.Args_RoomChange { id = initRoom };
-        RoomChange(args);
+        RoomChange(new AIQSGEng_Event.Args_RoomChange { id = initRoom });
     }
 
     #endregion

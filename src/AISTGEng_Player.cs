@@ -49,8 +49,7 @@ public class AISTGEng_Player : MonoBehaviour
 
                 main.PlayerSpawn();
 
-                GameObject newSnd = Instantiate(AIQSGEng.globalRoom.main.main.prefab_se, AIQSGEng.globalRoom.main.main.snds);
-                newSnd.GetComponent<Se>().Set(AIQSGEng.globalRoom.main.main, false, res_death);
+                Instantiate(AIQSGEng.globalRoom.main.main.prefab_se, AIQSGEng.globalRoom.main.main.snds).GetComponent<Se>().Set(AIQSGEng.globalRoom.main.main, false, res_death);
             }
         }
 
@@ -60,8 +59,7 @@ public class AISTGEng_Player : MonoBehaviour
 
             main.PlayerSpawn();
 
-            GameObject newSnd = Instantiate(AIQSGEng.globalRoom.main.main.prefab_se, AIQSGEng.globalRoom.main.main.snds);
-            newSnd.GetComponent<Se>().Set(AIQSGEng.globalRoom.main.main, false, res_death);
+            Instantiate(AIQSGEng.globalRoom.main.main.prefab_se, AIQSGEng.globalRoom.main.main.snds).GetComponent<Se>().Set(AIQSGEng.globalRoom.main.main, false, res_death);
         }
 
         // An item either adds one life or adds its score, never both.

@@ -57,10 +57,9 @@ public class Quiz_CallAISTGEng : MonoBehaviour
     /// </summary>
     public void RecordHighscore(uint score)
     {
-        var bytes = BitConverter.GetBytes(score);
         // Writes the score without comparing it to the stored one, so the caller decides whether
         // it is a new record.
-        System.Array.Copy(bytes, 0, AIQSGEng.globalRoom.main.main.MenuMgr.globalSaveData.globalFlags, highscoreGlobalFlagId, 4);
+        System.Array.Copy(BitConverter.GetBytes(score), 0, AIQSGEng.globalRoom.main.main.MenuMgr.globalSaveData.globalFlags, highscoreGlobalFlagId, 4);
         highscore = score;
         txt_highscore.text = highscore.ToString("000000000").Insert(3, "'").Insert(7, "'");
         AIQSGEng.globalRoom.main.main.MenuMgr.GlobalSave();
