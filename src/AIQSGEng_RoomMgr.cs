@@ -74,7 +74,7 @@ public class AIQSGEng_RoomMgr : MonoBehaviour
                 main.SaveMgr.ItemAdd,
                 main.SaveMgr.ItemDelete,
                 main.SaveMgr.DocumentAdd,
-                main.SaveMgr.DocumentsDelete,
+                main.SaveMgr.DocumentDelete,
                 main.SaveMgr.ImageAdd,
                 main.SaveMgr.ImageDelete,
                 main.SaveMgr.PartyAdd,

@@ -392,7 +392,7 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
         Instantiate(main.prefab_se, main.snds).GetComponent<Se>().Set(main, false, res_itemGet);
     }
 
-    public void DocumentsDelete(object args)
+    public void DocumentDelete(object args)
     {
         AIQSGEng_Event.Args_Id param = (AIQSGEng_Event.Args_Id)args;
         
