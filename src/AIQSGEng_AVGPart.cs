@@ -38,7 +38,7 @@ public class AIQSGEng_AVGPart : MonoBehaviour {
     /// <returns></returns>
     public bool RunNext() {
         // Returns true when the scene pauses on a text line or has reached its end.
-        bool a = false;
+        bool stop = false;
         if (commandCount < commandAndArgs.Count) {
             // Each Text command takes the next line and vocal clip in order, so str_res and
             // res_vocal must line up with the Text commands.
@@ -46,7 +46,7 @@ public class AIQSGEng_AVGPart : MonoBehaviour {
                 resBuffer = str_res[resCount];
                 res_vocalBuffer = res_vocal[resCount];
                 resCount++;
-                a = true;
+                stop = true;
             }
             // The handler is looked up by the Command enum value, so AVGPartCommands must follow
             // the enum order.
@@ -55,10 +55,10 @@ public class AIQSGEng_AVGPart : MonoBehaviour {
             // Past the last command. commandCount still increments below, so from here on it
             // exceeds Count.
             main.AVGUnload();
-            a = true;
+            stop = true;
         }
         commandCount ++;
-        return a;
+        return stop;
     }
 
     /// <summary>

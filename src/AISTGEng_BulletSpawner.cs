@@ -57,35 +57,35 @@ public class AISTGEng_BulletSpawner : MonoBehaviour
     private List<GameObject> handle_bullets;
     private int prevSpawnCount;
     private bool is_working;
-    private float cCirlceDelay;
+    private float cCircleDelay;
 
     public void Spawn()
     {
         // Only the latest burst is tracked; older bullets keep flying but are no longer steered or
         // removed by RemoveBullets.
         handle_bullets.RemoveRange(0, handle_bullets.Count);
-        cCirlceDelay = 0;
+        cCircleDelay = 0;
         for (int a = 0; a < beginSpawnCount; a++) {
             handle_bullets.Add(Instantiate(prefab_bullet, transform.position, new Quaternion(), AISTGEng.globalAISTGEng.space));
             handle_bullets[a].transform.Rotate(0, 0, initRotation + rand_rotation * Random.Range(-1f, 1f));
             handle_bullets[a].transform.localScale = initScale + rand_scale * Random.Range(-1f, 1f);
-            AISTGEng_Bullet ab = handle_bullets[a].GetComponent<AISTGEng_Bullet>();
-            ab.speed = initSpeed + rand_speed * Random.Range(-1f, 1f);
-            ab.acc = initAcc + rand_acc * Random.Range(-1f, 1f);
-            ab.rotationSpeed = initRotationSpeed + rand_rotationSpeed * Random.Range(-1f, 1f);
-            ab.scaleSpeed = initScaleSpeed + rand_scaleSpeed * Random.Range(-1f, 1f);
-            ab.lifeTime = initLifeTime;
+            AISTGEng_Bullet bullet = handle_bullets[a].GetComponent<AISTGEng_Bullet>();
+            bullet.speed = initSpeed + rand_speed * Random.Range(-1f, 1f);
+            bullet.acc = initAcc + rand_acc * Random.Range(-1f, 1f);
+            bullet.rotationSpeed = initRotationSpeed + rand_rotationSpeed * Random.Range(-1f, 1f);
+            bullet.scaleSpeed = initScaleSpeed + rand_scaleSpeed * Random.Range(-1f, 1f);
+            bullet.lifeTime = initLifeTime;
             if (fx == Type_Fx.InitToPlayer && AISTGEng.globalAISTGEng.handle_player != null) {
-                Vector2 d = (Vector2)(AISTGEng.globalAISTGEng.handle_player.transform.position - handle_bullets[a].transform.position).normalized;
+                Vector2 toPlayer = (Vector2)(AISTGEng.globalAISTGEng.handle_player.transform.position - handle_bullets[a].transform.position).normalized;
                 // Adds a push of size fx_arg toward the player, turned by fx_arg_angle degrees, on
                 // top of the random base speed.
-                ab.speed += new Vector2(Mathf.Cos(Mathf.Atan2(d.y, d.x) + fx_arg_angle * Mathf.Deg2Rad), Mathf.Sin(Mathf.Atan2(d.y, d.x) + fx_arg_angle * Mathf.Deg2Rad)) * fx_arg;
+                bullet.speed += new Vector2(Mathf.Cos(Mathf.Atan2(toPlayer.y, toPlayer.x) + fx_arg_angle * Mathf.Deg2Rad), Mathf.Sin(Mathf.Atan2(toPlayer.y, toPlayer.x) + fx_arg_angle * Mathf.Deg2Rad)) * fx_arg;
             }
             // Gives each successive bullet in the burst a further spawnCircleDelay degrees of
             // turn: with 30, bullets turn 0, 30, 60 and so on.
             if (spawnCircleDelay != 0) {
-                ab.transform.Rotate(0, 0, cCirlceDelay);
-                cCirlceDelay += spawnCircleDelay;
+                bullet.transform.Rotate(0, 0, cCircleDelay);
+                cCircleDelay += spawnCircleDelay;
             }
         }
         is_working = true;

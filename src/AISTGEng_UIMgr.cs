@@ -28,7 +28,7 @@ public class AISTGEng_UIMgr : MonoBehaviour
     /// <summary>
     /// fingerId of the touch driving the stick; -1 when none.
     /// </summary>
-    private int cTouchFingerIndex;
+    private int cTouchFingerId;
 
     public void ShootChange()
     {
@@ -52,7 +52,7 @@ public class AISTGEng_UIMgr : MonoBehaviour
     
     private void Awake()
     {
-        cTouchFingerIndex = -1;
+        cTouchFingerId = -1;
     }
 
     private void Update()
@@ -61,7 +61,7 @@ public class AISTGEng_UIMgr : MonoBehaviour
         // The tracked finger is read each frame; with none tracked, the first touch captures the
         // stick, and a tracked finger is clamped to the stick bounds.
         for (int i = 0; i < Input.touches.Length; i++) {
-            if (cTouchFingerIndex != -1 && Input.touches[i].fingerId == cTouchFingerIndex) {
+            if (cTouchFingerId != -1 && Input.touches[i].fingerId == cTouchFingerId) {
                 // Offset from the stick centre, assuming anchoredPosition is its lower-left
                 // corner.
                 Vector2 deltaPos = Input.touches[i].position
@@ -77,9 +77,9 @@ public class AISTGEng_UIMgr : MonoBehaviour
                 is_InputArrow = true;
                 break;
             }
-            if (cTouchFingerIndex != -1)
+            if (cTouchFingerId != -1)
                 continue;
-            cTouchFingerIndex = Input.touches[i].fingerId;
+            cTouchFingerId = Input.touches[i].fingerId;
             // The first frame of a new touch is not clamped, so inputVector can exceed 1 here.
             Vector2 deltaPos2 = Input.touches[i].position
                               - arrow.anchoredPosition
@@ -91,7 +91,7 @@ public class AISTGEng_UIMgr : MonoBehaviour
             break;
         }
         if (!is_InputArrow) {
-            cTouchFingerIndex = -1;
+            cTouchFingerId = -1;
             arrow_handle.anchoredPosition = new Vector3(0, 0);
             main.inputVector = new Vector2(0, 0);
         }

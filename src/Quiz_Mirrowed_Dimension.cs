@@ -41,16 +41,16 @@ public class Quiz_Mirrowed_Dimension : MonoBehaviour
 
     public void CorrectCheck()
     {
-        int flag = 0;
+        int correctCount = 0;
 
         for (int i = 0; i < 3; i++)
         {
             if ((int)(sliders[i].value) == correctPos[i])
-                flag++;
+                correctCount++;
         }
 
         // is_correct makes the event fire only once, even if the sliders move off and back.
-        if (flag == 3 && !is_correct)
+        if (correctCount == 3 && !is_correct)
         {
             triggerEvent.Run();
             is_correct = true;

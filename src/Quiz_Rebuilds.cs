@@ -66,7 +66,7 @@ public class Quiz_Rebuilds : MonoBehaviour
 
     #endregion
 
-    #region Unity Methoeds
+    #region Unity Methods
 
     void Awake()
     {
