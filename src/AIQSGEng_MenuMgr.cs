@@ -187,7 +187,6 @@ public class AIQSGEng_MenuMgr : MonoBehaviour
 	/// Slot index in saveData.items, not an item id; -1 means no selection.
 	/// </summary>
 	private int cItemSelect;
-	private int cDocumentAndImageSelect;
 	private Sprite buffer_image;
 	private string buffer_document;
 	/// <summary>

@@ -43,7 +43,6 @@ public class AIQSGEng_SaveMgr : MonoBehaviour
     System.Collections.Generic.List<Save> handle_saves;
     string[] str_saveNames;
     int cSaveSelect;
-    int nextSaveIndex;
 
     const string versionStable = " v{0}";
     const string versionWarning = "<color=#ff0000> v{0}</color>";

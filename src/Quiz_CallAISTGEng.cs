@@ -11,7 +11,6 @@ public class Quiz_CallAISTGEng : MonoBehaviour
     public AIQSGEng_Event success_triggerEvent;
 
     GameObject handle_instance;
-    Transform player;
 
     uint highscore;
     int cRoomId;
