@@ -8,10 +8,10 @@ public class Console : MonoBehaviour
     
     public void InputEnd(string value)
     {
-        string[] end = value.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
-        if (end.Length == 0) { return; }
+        string[] words = value.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) { return; }
 
-        switch (end[0])
+        switch (words[0])
         {
             case "help":
                 Debug.Log("clr：清除输出窗口。\n" +
@@ -30,11 +30,11 @@ public class Console : MonoBehaviour
                 break;
             case "rc":
                 main.RoomMgr.RoomChange(new AIQSGEng_Event.Args_RoomChange() { 
-                    id = int.Parse(end[1]), method = AIQSGEng_Event.Method.None });
+                    id = int.Parse(words[1]), method = AIQSGEng_Event.Method.None });
                 break;
             case "ig":
                 main.SaveMgr.ItemAdd(new AIQSGEng_Event.Args_Id() {
-                    id = int.Parse(end[1])
+                    id = int.Parse(words[1])
                 });
                 break;
             case "il":
@@ -47,8 +47,8 @@ public class Console : MonoBehaviour
                 break;
             case "fs":
                 main.SaveMgr.FlagSet(new AIQSGEng_Event.Args_IdAndValue() {
-                    id = int.Parse(end[1]),
-                    value = byte.Parse(end[2])
+                    id = int.Parse(words[1]),
+                    value = byte.Parse(words[2])
                 });
                 break;
             case "fl":
@@ -61,8 +61,8 @@ public class Console : MonoBehaviour
                 break;
             case "gfs":
                 main.MenuMgr.GlobalFlagSet(new AIQSGEng_Event.Args_IdAndValue() {
-                    id = int.Parse(end[1]),
-                    value = byte.Parse(end[2])
+                    id = int.Parse(words[1]),
+                    value = byte.Parse(words[2])
                 });
                 break;
             case "gfl":
@@ -74,10 +74,10 @@ public class Console : MonoBehaviour
                 Debug.Log(str_gfl);
                 break;
             case "sfr":
-                main.SaveMgr.Load(int.Parse(end[1]));
+                main.SaveMgr.Load(int.Parse(words[1]));
                 break;
             default:
-                Debug.Log("未知的指令：" + end[0]);
+                Debug.Log("未知的指令：" + words[0]);
                 break;
         }
     }
